@@ -29,10 +29,7 @@ namespace UnzipHelpFile.Tests
 				Assert.True(process.WaitForExit(60000), "UnzipHelpFile.exe did not exit within a minute.");
 				Assert.Equal(0, process.ExitCode);
 			}
-			string entryFolder = Path.Combine(logFolder, "Application");
-			if(!Directory.Exists(entryFolder))
-				return string.Empty;
-			return string.Join("\n", Directory.GetFiles(entryFolder, "*.log").Select(File.ReadAllText));
+			return string.Join("\n", Directory.GetFiles(Path.Combine(logFolder, "Application"), "*.log").Select(File.ReadAllText));
 		}
 
 		[Fact]
